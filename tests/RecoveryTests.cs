@@ -1,0 +1,64 @@
+using System;
+using System.Runtime.InteropServices;
+using Xunit;
+
+namespace KNmTabpgBD.Tests
+{
+    /// <summary>What KNmTabpg does when its server restarts; each test has a server of its own.</summary>
+    public class RecoveryTests
+    {
+        [Fact]
+        public void SomeCallsReconnectAndLogInAgainOthersFail()
+        {
+            using StandInServer server = new StandInServer();
+            KNmTabpg proxy = server.LoggedIn("ana");
+            object parameters = 5;
+            object ownerData = null;
+
+            server.Restart();
+            Assert.Equal(new object[] { "Empleados", "", new object[] { 5 } },
+                proxy.AS_GetRecords("Empleados", -1, out _, 0, "", ref parameters, ref ownerData));
+            server.WaitFor("ProgramLogin {ana}");
+
+            server.Restart();
+            Assert.Equal(1, proxy.EjecutarSQL(new object[] { "SELECT 1" }, out object output, out _));
+            Assert.Equal(new object[] { "SELECT 1" }, output);
+
+            server.Restart();
+            COMException lost = Assert.Throws<COMException>(() => proxy.Generic(new object[] { 1 }, out _));
+            Assert.Contains("El tiempo de inactividad ha sido superado", lost.Message);
+            Assert.Equal("", proxy.AS_GetProviderNames());
+
+            server.Restart();
+            Assert.Throws<COMException>(() => proxy.AS_Execute("Empleados", "", ref parameters, ref ownerData));
+        }
+
+        [Fact]
+        public void ARefusedLoginIsNotRetried()
+        {
+            using StandInServer server = new StandInServer();
+            KNmTabpg proxy = server.LoggedIn("");
+            server.Restart();
+            object parameters = 5;
+            object ownerData = null;
+            COMException refused = Assert.Throws<COMException>(() => proxy.AS_GetRecords("Empleados", -1, out _, 0, "", ref parameters, ref ownerData));
+            Assert.Equal("Usuario no válido", refused.Message);
+        }
+
+        [Fact]
+        public void DisposeClosesALiveChannelAndAbortsAFaultedOne()
+        {
+            using StandInServer server = new StandInServer();
+            KNmTabpg live = server.LoggedIn("ana");
+            live.Dispose();
+            Assert.Throws<COMException>(() => live.GenerarRMT(new object[] { 1 }));
+
+            KNmTabpg faulted = server.LoggedIn("ana");
+            server.Restart();
+            // The first call after the restart finds the session closed, the second faults the channel.
+            Assert.Throws<COMException>(() => faulted.GenerarRMT(new object[] { 1 }));
+            Assert.Throws<COMException>(() => faulted.GenerarRMT(new object[] { 1 }));
+            faulted.Dispose();
+        }
+    }
+}
