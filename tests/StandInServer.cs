@@ -51,7 +51,7 @@ namespace KNmTabpgBD.Tests
         }
 
         /// <summary>Waits for a printed line that starts with the given text.</summary>
-        public string WaitFor(string start)
+        public void WaitFor(string start)
         {
             DateTime deadline = DateTime.UtcNow.AddSeconds(60);
             lock (lines)
@@ -62,7 +62,6 @@ namespace KNmTabpgBD.Tests
                     if (left <= TimeSpan.Zero || !Monitor.Wait(lines, left))
                         throw new TimeoutException($"No line '{start}' from the stand-in server: {string.Join(" | ", lines)}");
                 }
-                return lines.First(line => line.StartsWith(start));
             }
         }
 
