@@ -88,9 +88,9 @@ namespace KNmTabpgBD
         }
 
         /// <summary>
-        /// Retries once after a communication failure or timeout, following a reconnect and a new
-        /// login. An exception thrown by the retry is not caught here, so it reaches the caller
-        /// unwrapped.
+        /// Retries once after a communication failure, following a reconnect and a new login. An
+        /// exception thrown by the retry is not caught here, so it reaches the caller unwrapped. A
+        /// timeout also reconnects and logs in again, but is reported instead of retried.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -120,15 +120,11 @@ namespace KNmTabpgBD
                 }
                 return obj2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException objException)
             {
+                // The server may have applied the delta before the reply was lost, so it is not sent again.
                 InicializaServer();
-                object obj3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj3 == null)
-                {
-                    return DBNull.Value;
-                }
-                return obj3;
+                throw new COMException(objException.GetType().FullName + Message);
             }
             catch (Exception objException)
             {
@@ -575,8 +571,9 @@ namespace KNmTabpgBD
         }
 
         /// <summary>
-        /// A communication failure or timeout leads to a reconnect and one repeat of the same
-        /// query. A failure during that repeat is not wrapped.
+        /// A communication failure leads to a reconnect and one repeat of the same query. A failure
+        /// during that repeat is not wrapped. A timeout also reconnects, but is reported instead of
+        /// repeated.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -608,16 +605,11 @@ namespace KNmTabpgBD
                 pDataOUT = marObjSalida;
                 return intExecuteSQL;
             }
-            catch (TimeoutException)
+            catch (TimeoutException objException)
             {
+                // The statement may have run on the server before the reply was lost, so it is not sent again.
                 InicializaServer();
-                //ejecutar método otra vez
-                object[] marObjEntrada;                
-                marObjEntrada = (object[])pDataIN;
-                object[] marObjSalida;
-                int intExecuteSQL = com.EjecutarSQL(marObjEntrada, out marObjSalida, out pStError);
-                pDataOUT = marObjSalida;
-                return intExecuteSQL;
+                throw new COMException(objException.GetType().FullName + "  " + Message);
             }
             catch (Exception objException)
             {

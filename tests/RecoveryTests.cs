@@ -1,10 +1,12 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KNmTabpgBD.Tests
 {
-    /// <summary>What KNmTabpg does when its server restarts; each test has a server of its own.</summary>
+    /// <summary>What KNmTabpg does when its server restarts or a reply is lost; each test has a server of its own.</summary>
     public class RecoveryTests
     {
         [Fact]
@@ -31,6 +33,27 @@ namespace KNmTabpgBD.Tests
 
             server.Restart();
             Assert.Throws<COMException>(() => proxy.AS_Execute("Empleados", "", ref parameters, ref ownerData));
+        }
+
+        [Fact]
+        public void AnUpdateWhoseReplyTimesOutIsReportedAndNotSentAgain()
+        {
+            using StandInServer server = new StandInServer();
+            using Relay relay = new Relay(server.Port);
+            KNmTabpg sql = new KNmTabpg(), updates = new KNmTabpg();
+            foreach (KNmTabpg proxy in new[] { sql, updates })
+            {
+                proxy.Set_Appserver("localhost", relay.Port);
+                proxy.ProgramLogin(new object[] { "ana" }, out _, out _);
+                ((IContextChannel)typeof(KNmTabpg).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proxy)).OperationTimeout = TimeSpan.FromSeconds(1);
+            }
+            relay.LoseReplies();
+            Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "INSERT INTO turnos VALUES (1)" }, out _, out _));
+            object ownerData = null;
+            Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("Turnos", new object[] { 1 }, 0, out _, ref ownerData));
+            Assert.Equal(1, sql.EjecutarSQL(new object[] { "SELECT 1" }, out _, out _));
+            Assert.Equal(1, server.Count("EjecutarSQL {INSERT"));
+            Assert.Equal(1, server.Count("AS_ApplyUpdates Turnos"));
         }
 
         [Fact]

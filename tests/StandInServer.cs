@@ -65,6 +65,12 @@ namespace KNmTabpgBD.Tests
             }
         }
 
+        /// <summary>The number of printed lines that start with the given text.</summary>
+        public int Count(string start)
+        {
+            lock (lines) return lines.Count(line => line.StartsWith(start));
+        }
+
         public void Restart()
         {
             Stop();

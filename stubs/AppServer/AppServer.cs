@@ -213,6 +213,11 @@ namespace AppServer
                 host.Description.Behaviors.Add(debug = new ServiceDebugBehavior());
             debug.IncludeExceptionDetailInFaults = true;
             host.Open();
+            // The tests reach this server through a relay on another port, which the messages name;
+            // Mono ignores AddressFilterMode.Any, so every address is let through here.
+            foreach (ChannelDispatcher dispatcher in host.ChannelDispatchers)
+                foreach (EndpointDispatcher endpointDispatcher in dispatcher.Endpoints)
+                    endpointDispatcher.AddressFilter = new MatchAllMessageFilter();
             Console.WriteLine("AppServer listening on " + address);
             Thread.Sleep(Timeout.Infinite);
         }
