@@ -40,13 +40,9 @@ namespace KNmTabpgBD.Tests
         {
             using StandInServer server = new StandInServer();
             using Relay relay = new Relay(server.Port);
-            KNmTabpg sql = new KNmTabpg(), updates = new KNmTabpg();
+            KNmTabpg sql = server.LoggedIn("ana", relay.Port), updates = server.LoggedIn("ana", relay.Port);
             foreach (KNmTabpg proxy in new[] { sql, updates })
-            {
-                proxy.Set_Appserver("localhost", relay.Port);
-                proxy.ProgramLogin(new object[] { "ana" }, out _, out _);
                 ((IContextChannel)typeof(KNmTabpg).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proxy)).OperationTimeout = TimeSpan.FromSeconds(1);
-            }
             relay.LoseReplies();
             Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "INSERT INTO turnos VALUES (1)" }, out _, out _));
             object ownerData = null;

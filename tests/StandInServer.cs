@@ -86,11 +86,14 @@ namespace KNmTabpgBD.Tests
 
         public void Dispose() => Stop();
 
-        /// <summary>A proxy located at this server and logged in as the given user.</summary>
-        public KNmTabpg LoggedIn(string user)
+        /// <summary>
+        /// A proxy located at this server, or at the given port that leads to it, and logged in as
+        /// the given user.
+        /// </summary>
+        public KNmTabpg LoggedIn(string user, string port = null)
         {
             KNmTabpg proxy = new KNmTabpg();
-            ((IProxyService)proxy).Set_Appserver("localhost", Port);
+            ((IProxyService)proxy).Set_Appserver("localhost", port ?? Port);
             ((IProxyService)proxy).ProgramLogin(new object[] { user }, out _, out _);
             return proxy;
         }
