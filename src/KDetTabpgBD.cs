@@ -408,7 +408,7 @@ namespace KNmTabpgBD
             {
             object[] marLocalSalida ;   
             int intGeneric = com.Generic(marLocalEntrada, out  marLocalSalida);
-            pDataOUT = (object[])marLocalSalida;
+            pDataOUT = marLocalSalida;
             return intGeneric;
             
             }
@@ -521,8 +521,7 @@ namespace KNmTabpgBD
             try
             {         
                 object[] marObjEntrada = (object[])pDataIN;                
-                int intGenerarRMT = com.GenerarRMT(marObjEntrada);                
-                return intGenerarRMT;
+                return com.GenerarRMT(marObjEntrada);
 
             }
             catch (System.ServiceModel.FaultException exception)

@@ -93,8 +93,8 @@ namespace KNmTabpgBD.Tests
         public KNmTabpg LoggedIn(string user, string port = null)
         {
             KNmTabpg proxy = new KNmTabpg();
-            ((IProxyService)proxy).Set_Appserver("localhost", port ?? Port);
-            ((IProxyService)proxy).ProgramLogin(new object[] { user }, out _, out _);
+            proxy.Set_Appserver("localhost", port ?? Port);
+            proxy.ProgramLogin(new object[] { user }, out _, out _);
             return proxy;
         }
     }
