@@ -94,17 +94,17 @@ namespace KNmTabpgBD
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object obj1;
+            object result;
             try
             {
                 // A null reply is returned as DBNull.Value so the COM caller receives a variant it
                 // can test, rather than a missing object.
-                obj1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj1 == null)
+                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     return DBNull.Value;
                 }
-                return obj1;
+                return result;
             }
             catch (System.ServiceModel.FaultException objException)
             {
@@ -113,12 +113,12 @@ namespace KNmTabpgBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object obj2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj2 == null)
+                object retryResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (retryResult == null)
                 {
                     return DBNull.Value;
                 }
-                return obj2;
+                return retryResult;
             }
             catch (TimeoutException objException)
             {
@@ -140,7 +140,7 @@ namespace KNmTabpgBD
             out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
            
-            object obj1;
+            object records;
             if (CommandText == null)
             {
                 CommandText = "";
@@ -165,11 +165,11 @@ namespace KNmTabpgBD
             }
             try
             {
-                obj1 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref marLocalParametros, ref OwnerData);
+                records = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref marLocalParametros, ref OwnerData);
                 // The array returned through ref is discarded, and the caller's Params is reset to
                 // an empty string.
                 Params = "";
-                return obj1;
+                return records;
             }
             catch (System.ServiceModel.FaultException exception)
             {
@@ -180,20 +180,20 @@ namespace KNmTabpgBD
                 InicializaServer();
                 // The retry reuses the same normalised array. A failure during this retry escapes
                 // unwrapped.
-                object obj3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref marLocalParametros, ref OwnerData);
+                object retryRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref marLocalParametros, ref OwnerData);
                 Params = "";
-                return obj3;
+                return retryRecords;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object obj2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref marLocalParametros, ref OwnerData);
+                object retryRecords = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref marLocalParametros, ref OwnerData);
                 Params = "";
-                return obj2;
+                return retryRecords;
             }
-            catch (Exception exception2)
+            catch (Exception objException)
             {
-                throw new COMException(exception2.GetType().FullName + exception2.Message);
+                throw new COMException(objException.GetType().FullName + objException.Message);
             }
         }
 
@@ -203,23 +203,23 @@ namespace KNmTabpgBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] marObjParametros2;
+            object[] marObjParametros;
 
             if (!(Data is System.DBNull))
             {
-                marObjParametros2 = (object[])Data;//Asigna el arreglo al objeto          
+                marObjParametros = (object[])Data;//Asigna el arreglo al objeto          
             }
             else
             {
                 // DBNull is sent as { "" } because the contract requires an array.
-                marObjParametros2 = new object[1];
-                marObjParametros2[0] = "";
+                marObjParametros = new object[1];
+                marObjParametros[0] = "";
             }
 
 
             try
             {
-                return com.AS_DataRequest(ProviderName, marObjParametros2);
+                return com.AS_DataRequest(ProviderName, marObjParametros);
             }
             catch (System.ServiceModel.FaultException exception)
             {
@@ -228,7 +228,7 @@ namespace KNmTabpgBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, marObjParametros2);
+                return com.AS_DataRequest(ProviderName, marObjParametros);
             }
             catch (TimeoutException objException)
             {
